@@ -1,0 +1,11 @@
+/// <summary>
+/// Implicit values 0, 1 and 2 in declaration order.
+/// </summary>
+public enum AuthModeOption
+{
+    Auth,
+    
+    AuthOnce,
+    
+    AuthOnceWss
+}

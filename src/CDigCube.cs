@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CDigCube : MonoBehaviour {
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,63 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CHud : MonoBehaviour {
+    public Text txtTimer;
+    public Text txtMcGuffin;
+    public Text txtScore;
+
+    /// <summary>
+    /// -1 means no score has arrived yet, and that colour's line is left out of the text.
+    /// </summary>
+    int iScore1, iScore2, iScore3, iScore4;
+
+    // Use this for initialization
+    void Start ()
+    {
+        iScore1 = -1;
+        iScore2 = -1;
+        iScore3 = -1;
+        iScore4 = -1;
+    }
+	
+	// Update is called once per frame
+	void Update ()
+    {
+			
+	}
+
+    public void updateScore(string _sScore)
+    {
+        string[] asElmnt = _sScore.Split(':');
+        // Owner ids 1 to 4 map to slots 0 to 3. Any other id changes no score but still redraws
+        // the text.
+        int iPlayer = System.Convert.ToInt32(asElmnt[0]) - 1;
+        int iScore = System.Convert.ToInt32(asElmnt[1]);
+        switch(iPlayer)
+        {
+            case 0: iScore1 = System.Math.Max(iScore1,iScore); break;
+            case 1: iScore2 = System.Math.Max(iScore2,iScore); break;
+            case 2: iScore3 = System.Math.Max(iScore3,iScore); break;
+            case 3: iScore4 = System.Math.Max(iScore4,iScore); break;
+        }
+
+        string sScore = string.Empty;
+        if (iScore1 >= 0)
+        {
+            sScore += "Green: "+ iScore1.ToString() + "\n";
+        }
+        if (iScore2 >= 0)
+        {
+            sScore += "Yellow: " + iScore2.ToString() + "\n";
+        }
+        if (iScore3 >= 0)
+        {
+            sScore += "Purple: " + iScore3.ToString() + "\n";
+        }
+        if (iScore4 >= 0)
+        {
+            sScore += "Red: " + iScore4.ToString() + "\n";
+        }
+        txtScore.text = sScore;
+    }
+}

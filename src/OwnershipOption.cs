@@ -1,0 +1,18 @@
+/// <summary>
+/// Implicit values 0, 1 and 2 in declaration order.
+/// </summary>
+public enum OwnershipOption
+{
+    
+    Fixed,
+    
+    
+    
+    Takeover,
+    
+    
+    
+    
+    
+    Request
+}
