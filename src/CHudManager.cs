@@ -70,7 +70,7 @@ public class CHudManager : Photon.MonoBehaviour {
     {
 
         // The host writes the timer text, and every other client replaces its own with the
-        // received value.
+        // received value; a client's own view has nothing to write.
         if (game.networkManager.getIsHost())
         {
             if(stream.isWriting)
@@ -78,7 +78,7 @@ public class CHudManager : Photon.MonoBehaviour {
                 stream.SendNext(hud.txtTimer.text);
             }
         }
-        else
+        else if (stream.isReading)
         {
             hud.txtTimer.text = (string)stream.ReceiveNext();
         }
