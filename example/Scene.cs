@@ -104,7 +104,7 @@ public class CScene {
 		scene.game.hudDisplay = scene.hud;
 
 		scene.networkManager = new GameObject("NetworkManager", typeof(CNetworkManager)).GetComponent<CNetworkManager>();
-		scene.networkManager.txtWaitingRooms = child(scene.networkManager.gameObject, "WaitingRooms", typeof(Text)).GetComponent<Text>();
+		scene.networkManager.txtWaitingRooms = child(aPanels[3].gameObject, "WaitingRooms", typeof(Text)).GetComponent<Text>();
 		scene.networkManager.txtWaitingRooms.text = "Waiting for rooms...";
 		scene.networkManager.game = scene.game;
 		scene.game.networkManager = scene.networkManager;

@@ -42,7 +42,7 @@ public static class PhotonNetwork {
 		string[] asAddress = sServerAddress.Split(':');
 		state = ConnectionState.Connecting;
 		try {
-			socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
+			socket = new Socket(SocketType.Stream, ProtocolType.Tcp) { NoDelay = true };
 			socket.Connect(asAddress[0], int.Parse(asAddress[1]));
 		} catch (SocketException ex) {
 			Debug.Log("Photon: cannot connect to " + sServerAddress + ": " + ex.Message);
@@ -136,7 +136,7 @@ public static class PhotonNetwork {
 		if (socket == null) return;
 		try {
 			// Gives the network a moment, then takes all that has arrived.
-			if (socket.Poll(5000, SelectMode.SelectRead) && socket.Available == 0) throw new SocketException();
+			if (socket.Poll(1000, SelectMode.SelectRead) && socket.Available == 0) throw new SocketException();
 			byte[] aBuffer = new byte[65536];
 			while (socket.Available > 0) {
 				int iCount = socket.Receive(aBuffer);
