@@ -17,7 +17,7 @@ public class CConsole {
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		CConsole console = new CConsole();
-		System.Console.Write(console.run("frames 1"));
+		System.Console.Write(console.screen());
 		string sLine;
 		while (!Application.bQuitting && (sLine = System.Console.ReadLine()) != null) {
 			System.Console.WriteLine("> " + sLine);
@@ -29,6 +29,7 @@ public class CConsole {
 
 	public CConsole() {
 		scene = CScene.build();
+		Engine.frame();
 	}
 
 	/// <summary>
