@@ -47,10 +47,10 @@ public class CPlatform : MonoBehaviour {
 		// reads aBlocks before generate has filled it.
 		if(iInitAppear > 0) {
 			if(iInitAppear> 1) {
-				// Group i falls 3 units per frame while i < iInitAppear <= i + 8, so the last
-				// group starts first.
-				for(int i = Mathf.Max(0, iInitAppear - iINIT_APPEAR); 
-						i < Mathf.Min(aBlocks.Count, iInitAppear - Mathf.Max(0, iInitAppear - aBlocks.Count)); i++) {
+				// Group i falls 3 units per frame while i < iInitAppear - 1 <= i + 8, so the last
+				// group starts first and the first still falls 8 times before the last tick.
+				for(int i = Mathf.Max(0, iInitAppear - 1 - iINIT_APPEAR); 
+						i < Mathf.Min(aBlocks.Count, iInitAppear - 1 - Mathf.Max(0, iInitAppear - 1 - aBlocks.Count)); i++) {
 					for(int j = 0; j < aBlocks[i].Count; j++) {
 						aBlocks[i][j].gameObject.SetActive(true);	
 						Vector3 v3Pos = aBlocks[i][j].transform.position;
