@@ -53,7 +53,7 @@ public class CHudManager : Photon.MonoBehaviour {
             photonView.RPC("updateScore", PhotonTargets.AllBuffered, photonView.ownerId.ToString() + ":0");
             updateScore(photonView.ownerId.ToString() + ":0");
         }
-        else
+        else if (photonView.isMine)
         {
             hud.txtScore.text = string.Empty;
         }
