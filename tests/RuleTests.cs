@@ -35,6 +35,8 @@ public class RuleTests {
 
 	[Fact]
 	public void mcGuffinWalkNeverStepsBackAndGrowsDeadEnds() {
+		// A growth that only draws linked directions adds nothing; this seed's growth adds links.
+		Random.InitState(3);
 		CGridPlatform root = grownRoot();
 		Assert.Same(root, root.getMcGuffinPos(0, game));
 		CGridPlatform far = root.getMcGuffinPos(2, game);
