@@ -14,7 +14,6 @@ public class CConsole {
 	public CScene scene;
 
 	public static void Main(string[] asArgs) {
-		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		CConsole console = new CConsole();
 		System.Console.Write(console.screen());

@@ -5,6 +5,7 @@ namespace UnityEngine
 	public struct Vector3 {
 		public float x, y, z;
 		public Vector3(float _x, float _y, float _z) { x = _x; y = _y; z = _z; }
+		public float this[int i] { get { return i == 0 ? x : (i == 1 ? y : z); } }
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
