@@ -160,9 +160,9 @@ public class CGame : MonoBehaviour {
 			// destroying.
 			if ( networkManager.getIsActive() == false  || networkManager.getIsHost() ) { 
 				level.reset ( false );
-				Destroy ( level);
-				Destroy ( hud );
-				Destroy ( player );
+				Destroy ( level.gameObject );
+				Destroy ( hud.gameObject );
+				Destroy ( player.gameObject );
 			}
 		}
 		if ( levelGO ) {

@@ -217,9 +217,12 @@ public class SoloJobTests {
 		endRound();
 		List<CPlatform> aOld = new List<CPlatform>(level.platforms);
 		CMcGuffin oldMcGuffin = level.mcGuffin;
+		GameObject oldPlayer = player, oldHudManager = game.hud.gameObject;
 		console.run("button play again");
 		console.run("frames 2");
 		Assert.Single(Object.FindObjectsOfType<CLevel>());
+		Assert.Single(Engine.sceneObjects(true), go => go.name == "Level(Clone)");
+		Assert.True(oldPlayer == null && oldHudManager == null);
 		Assert.All(aOld, p => Assert.True(p == null));
 		Assert.True(oldMcGuffin == null);
 		Assert.Single(level.platforms);
