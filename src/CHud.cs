@@ -7,17 +7,17 @@ public class CHud : MonoBehaviour {
     public Text txtScore;
 
     /// <summary>
-    /// -1 means no score has arrived yet, and that colour's line is left out of the text.
+    /// int.MinValue means no score has arrived yet, and that colour's line is left out of the text.
     /// </summary>
     int iScore1, iScore2, iScore3, iScore4;
 
     // Use this for initialization
     void Start ()
     {
-        iScore1 = -1;
-        iScore2 = -1;
-        iScore3 = -1;
-        iScore4 = -1;
+        iScore1 = int.MinValue;
+        iScore2 = int.MinValue;
+        iScore3 = int.MinValue;
+        iScore4 = int.MinValue;
     }
 	
 	// Update is called once per frame
@@ -35,26 +35,26 @@ public class CHud : MonoBehaviour {
         int iScore = System.Convert.ToInt32(asElmnt[1]);
         switch(iPlayer)
         {
-            case 0: iScore1 = System.Math.Max(iScore1,iScore); break;
-            case 1: iScore2 = System.Math.Max(iScore2,iScore); break;
-            case 2: iScore3 = System.Math.Max(iScore3,iScore); break;
-            case 3: iScore4 = System.Math.Max(iScore4,iScore); break;
+            case 0: iScore1 = iScore; break;
+            case 1: iScore2 = iScore; break;
+            case 2: iScore3 = iScore; break;
+            case 3: iScore4 = iScore; break;
         }
 
         string sScore = string.Empty;
-        if (iScore1 >= 0)
+        if (iScore1 > int.MinValue)
         {
             sScore += "Green: "+ iScore1.ToString() + "\n";
         }
-        if (iScore2 >= 0)
+        if (iScore2 > int.MinValue)
         {
             sScore += "Yellow: " + iScore2.ToString() + "\n";
         }
-        if (iScore3 >= 0)
+        if (iScore3 > int.MinValue)
         {
             sScore += "Purple: " + iScore3.ToString() + "\n";
         }
-        if (iScore4 >= 0)
+        if (iScore4 > int.MinValue)
         {
             sScore += "Red: " + iScore4.ToString() + "\n";
         }

@@ -103,17 +103,18 @@ public class RuleTests {
 	}
 
 	[Fact]
-	public void scoreLinesFollowOwnersHeardAndKeepTheBest() {
+	public void scoreLinesFollowOwnersHeardWithTheirLatestScore() {
 		CHud hud = console.scene.hud;
 		hud.updateScore("2:3");
 		Assert.Equal("Yellow: 3\n", hud.txtScore.text);
 		hud.updateScore("1:0");
 		hud.updateScore("2:1");
-		Assert.Equal("Green: 0\nYellow: 3\n", hud.txtScore.text);
+		Assert.Equal("Green: 0\nYellow: 1\n", hud.txtScore.text);
 		hud.updateScore("5:9");
-		Assert.Equal("Green: 0\nYellow: 3\n", hud.txtScore.text);
+		Assert.Equal("Green: 0\nYellow: 1\n", hud.txtScore.text);
 		hud.updateScore("4:2");
 		hud.updateScore("3:-2");
-		Assert.Equal("Green: 0\nYellow: 3\nRed: 2\n", hud.txtScore.text);
+		hud.updateScore("1:-1");
+		Assert.Equal("Green: -1\nYellow: 1\nPurple: -2\nRed: 2\n", hud.txtScore.text);
 	}
 }
