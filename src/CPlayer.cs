@@ -29,7 +29,10 @@ public class CPlayer : Photon.MonoBehaviour {
 		
 		
 		game = FindObjectOfType<CGame>();
-		game.player = GetComponent<FirstPersonController>();
+		// Only the copy this client steers is the game's player.
+		if(!game.networkManager.getIsActive() || photonView.isMine) {
+			game.player = GetComponent<FirstPersonController>();
+		}
 		Debug.Log("game.player: " + game.player);
 		changeColor();
 	}
@@ -48,20 +51,19 @@ public class CPlayer : Photon.MonoBehaviour {
 	}
 	
 	void changeColor() {
-		// game.player was just set to this object in Start, so this colours its own model. Owner
-		// ids outside 0–3 keep the material colour.
+		// Each copy colours its own model. Owner ids outside 0–3 keep the material colour.
 		switch(photonView.ownerId ) {
 		case 0:
-			game.player.GetComponent<CPlayer>().playerObject.GetComponent<Renderer>().material.color = Color.red;
+			playerObject.GetComponent<Renderer>().material.color = Color.red;
 			break;
 		case 1:
-			game.player.GetComponent<CPlayer>().playerObject.GetComponent<Renderer>().material.color = Color.green;
+			playerObject.GetComponent<Renderer>().material.color = Color.green;
 			break;
 		case 2:
-			game.player.GetComponent<CPlayer>().playerObject.GetComponent<Renderer>().material.color = Color.yellow;
+			playerObject.GetComponent<Renderer>().material.color = Color.yellow;
 			break;
 		case 3:
-			game.player.GetComponent<CPlayer>().playerObject.GetComponent<Renderer>().material.color = new Color(0.9f, 0.2f, 0.9f);
+			playerObject.GetComponent<Renderer>().material.color = new Color(0.9f, 0.2f, 0.9f);
 			break;
 		}
 	}
@@ -112,6 +114,8 @@ public class CPlayer : Photon.MonoBehaviour {
 		// The controller stays off during the move so it does not move the player too;
 		// updateTeleport turns it back on.
 		GetComponent<FirstPersonController>().enabled = false;
+		GetComponentInChildren<CameraMotionBlur>().enabled = true;
+		GetComponentInChildren<Twirl>().enabled = true;
 		bTeleporting = true;
 	}
 	

@@ -118,10 +118,13 @@ public class NetworkJobTests : System.IDisposable {
 		for (int i = 0; i < 20 && guest.line("mcguffin:") == sMcGuffin; i++) { host.run("frames 3"); guest.run("frames 3"); }
 		Assert.NotEqual(sMcGuffin, guest.line("mcguffin:"));
 		Assert.Equal(host.line("mcguffin:"), guest.line("mcguffin:"));
-		// J17: both HUDs list both owners' scores.
+		// J17: both HUDs list both owners' scores, falls counted too.
 		host.run("frames 3");
 		Assert.Contains("score Green: 0; Yellow: 1;", host.sScreen);
-		Assert.Contains("score Green: 0; Yellow: 1;", guest.sScreen);
+		guest.run("move 0 -81 0");
+		host.run("frames 3");
+		Assert.Contains("score Green: 0; Yellow: -1;", host.sScreen);
+		Assert.Contains("score Green: 0; Yellow: -1;", guest.sScreen);
 		// J19: the guest's new position reaches the host's copy of its player.
 		guest.run("move 5 1.5 5");
 		together("other player: (5.00, 1.50, 5.00)");
@@ -135,6 +138,8 @@ public class NetworkJobTests : System.IDisposable {
 		guest.run("frames 3");
 		Assert.Contains("panels: End", host.sScreen);
 		Assert.Contains("panels: End", guest.sScreen);
+		Assert.DoesNotContain("\nplayer:", host.sScreen);
+		Assert.DoesNotContain("\nplayer:", guest.sScreen);
 		Assert.Contains("cursor: free", guest.sScreen);
 		// J20: leaving disconnects; losing the relay quits the program.
 		Assert.DoesNotContain("gui:", host.run("button leave"));
