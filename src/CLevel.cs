@@ -264,15 +264,19 @@ public class CLevel : Photon.MonoBehaviour
     }
     public void generateNewMcGuffin(CGridPlatform _gridPlatform)
     {
+        // Placed on the platform itself, in the "distance:x:y:z" form that spawnMcGuffin reads.
+        Vector3 pos = _gridPlatform.v3Position;
+        string sMcGuffin = "0:" + pos.x.ToString() + ":" + pos.y.ToString() + ":" + pos.z.ToString();
         if(game.networkManager.getIsActive())
         {
-            spawnMcGuffin(_gridPlatform.serialize());
-            photonView.RPC("spawnMcGuffin", PhotonTargets.AllBuffered, _gridPlatform.serialize());
+            spawnMcGuffin(sMcGuffin);
+            photonView.RPC("spawnMcGuffin", PhotonTargets.AllBuffered, sMcGuffin);
         }
         else
         {
-            newPlatform(_gridPlatform);
+            spawnMcGuffin(sMcGuffin);
         }
+        mcGuffin.gridPlatform = _gridPlatform;
     }
     public void reset(bool _bCreate)
     {
