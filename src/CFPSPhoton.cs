@@ -10,8 +10,8 @@ public class CFPSPhoton : Photon.MonoBehaviour {
 	private Vector3 syncEndPosition = Vector3.zero;
 
 	void Start() {
-		player = GetComponent < CPlayer >() as CPlayer;
-		player.game = FindObjectOfType<CGame>() as CGame;
+		player = GetComponent < CPlayer >();
+		player.game = FindObjectOfType<CGame>();
 	}
 	
 	/// <summary>

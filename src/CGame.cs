@@ -42,8 +42,7 @@ public class CGame : MonoBehaviour {
 		// Fills the pool up front with inactive cubes so takeBlock seldom instantiates during
 		// play.
 		for ( int i = 0; i < 297; i++ ) {
-			Transform	cube;
-			cube = Instantiate ( Resources.Load<Transform>("Cube") );
+			Transform	cube = Instantiate ( Resources.Load<Transform>("Cube") );
 			cube.gameObject.SetActive( false );
 			aBlocks.Add( cube );
 		}
@@ -184,22 +183,12 @@ public class CGame : MonoBehaviour {
 
 
 	public void endGame() {
-		if ( networkManager.getIsActive() == false) {
-			level.setEndGameCamera();
+		level.setEndGameCamera();
 
-			level.endGameCamera.gameObject.SetActive( true );
-			player.gameObject.SetActive( false );
-			player.GetComponent< FirstPersonController >().enabled = false;  
-			Camera.SetupCurrent( level.endGameCamera );
-		} else {
-			level.GetComponent< CLevel >().setEndGameCamera();
-
-			level.GetComponent< CLevel >().endGameCamera.gameObject.SetActive( true );
-			player.gameObject.SetActive( false );
-			player.GetComponent< FirstPersonController >().enabled = false;  
-			Camera.SetupCurrent( level.GetComponent< CLevel >().endGameCamera );
-
-		}
+		level.endGameCamera.gameObject.SetActive( true );
+		player.gameObject.SetActive( false );
+		player.enabled = false;  
+		Camera.SetupCurrent( level.endGameCamera );
 		playerCamera.gameObject.SetActive( false );
 		Dictionary<string, int> playerData = new Dictionary<string,int>() ;
 		menu.showEndGame( playerData );

@@ -146,8 +146,7 @@ public class CGridPlatform {
         else if(_dictLinkPlatforms.Count > 0)
         {
             List<int> lKeys = new List<int>(_dictLinkPlatforms.Keys);
-            int _iBackwardDir = -1;
-            _iBackwardDir = lKeys[Random.Range(0, lKeys.Count)];
+            int _iBackwardDir = lKeys[Random.Range(0, lKeys.Count)];
 
             // 3 - dir is the key the next platform holds for this one, so the walk never steps
             // straight back.
@@ -181,8 +180,7 @@ public class CGridPlatform {
 
     public string serialize()
     {
-        string sRet = string.Empty;
-        sRet = iStairSize.ToString() + ":" + iOrigin.ToString() + ":" + 
+        string sRet = iStairSize.ToString() + ":" + iOrigin.ToString() + ":" + 
         bFromDown.ToString() + ":" + v3Position.x.ToString();
         sRet = sRet + ":" + v3Position.y.ToString()
         + ":" + v3Position.z.ToString() + " : " +

@@ -176,7 +176,7 @@ public class CHudManager : Photon.MonoBehaviour {
 
                 // Sent only when the rounded-up second changes, so clients get about one update
                 // per second at most.
-                if (game.networkManager.getIsHost() && Mathf.Ceil(fTime) != Mathf.Ceil(fT) && GetComponent<PhotonView>().isMine)
+                if (game.networkManager.getIsHost() && Mathf.Ceil(fTime) != Mathf.Ceil(fT) && photonView.isMine)
                 {
                     photonView.RPC("changeTime", PhotonTargets.Others, fT);
                 }
@@ -191,7 +191,7 @@ public class CHudManager : Photon.MonoBehaviour {
                     Cursor.lockState = CursorLockMode.None;
                     Cursor.visible = true;
 
-                    if (game.networkManager.getIsHost() && GetComponent<PhotonView>().isMine)
+                    if (game.networkManager.getIsHost() && photonView.isMine)
                     {
                         // Clients never count down to zero themselves, so the host has to tell
                         // them the match ended.

@@ -51,14 +51,13 @@ public class CLevel : Photon.MonoBehaviour
         }
         if (bFind)
         {
-            CPlatform platform = Instantiate(prefabPlatform) as CPlatform;
+            CPlatform platform = Instantiate(prefabPlatform);
             platform.game = game;
             platform.gridPlatform = _gridPlatform;
             platform.transform.parent = this.transform;
             platform.generate(9, 11, false, 0);
 
-            _iPlatform = _gridPlatform.iPlatformId;
-            platform.iId = _iPlatform;
+            platform.iId = _gridPlatform.iPlatformId;
 
             platforms.Add(platform);
         }
@@ -93,7 +92,7 @@ public class CLevel : Photon.MonoBehaviour
 
             if ( !mcGuffin)
             {
-                mcGuffin = Instantiate(Resources.Load<CMcGuffin>("Prefabs/McGuffin")) as CMcGuffin;
+                mcGuffin = Instantiate(Resources.Load<CMcGuffin>("Prefabs/McGuffin"));
                 mcGuffin.game = game;
             }
             
@@ -128,10 +127,9 @@ public class CLevel : Photon.MonoBehaviour
     public void newMcGuffin(int _iDistance)
     {
         mcGuffin.gridPlatform = mcGuffin.gridPlatform.getMcGuffinPos(_iDistance, game);
-        string sMcGuffin; 
         Vector3 pos = mcGuffin.gridPlatform.v3Position;
         
-        sMcGuffin = _iDistance.ToString()
+        string sMcGuffin = _iDistance.ToString()
             + ":" + pos.x.ToString()
             + ":" + pos.y.ToString()
             + ":" + pos.z.ToString();
@@ -154,13 +152,13 @@ public class CLevel : Photon.MonoBehaviour
         }
         if (!mcGuffin)
         {
-            mcGuffin = Instantiate(Resources.Load<CMcGuffin>("Prefabs/McGuffin")) as CMcGuffin;
+            mcGuffin = Instantiate(Resources.Load<CMcGuffin>("Prefabs/McGuffin"));
             mcGuffin.game = game;
         }
         else
         {
             // An explosion is shown only when an existing McGuffin moves, not on the first spawn.
-            GameObject _explosion = Instantiate(Resources.Load("Prefabs/teleportExplosion"), mcGuffin.transform.position, new Quaternion()) as GameObject;
+            Instantiate(Resources.Load("Prefabs/teleportExplosion"), mcGuffin.transform.position, new Quaternion());
         }
         mcGuffin.bTriggered = false;
         // Raised by 1.5 so it floats above the platform surface instead of sitting inside it.
@@ -253,7 +251,7 @@ public class CLevel : Photon.MonoBehaviour
         {
             endGameCamera = GameObject.FindObjectOfType<CGame>().playerCamera;
         }
-        Vector3 pos = this.mcGuffin.gameObject.transform.position;
+        Vector3 pos = mcGuffin.transform.position;
         // Puts the end camera far above and slightly off to the side of the McGuffin, looking down
         // at it.
         pos.x -= 6;

@@ -202,8 +202,6 @@ public class CNetworkManager : Photon.PunBehaviour
     /// </summary>
     public int getColor()
     {
-        int iTmp = iNextColor;
-        iNextColor++;
-        return iTmp;
+        return iNextColor++;
     }
 }

@@ -122,7 +122,7 @@ public class CPlatform : MonoBehaviour {
 				aBlocks.Add(new List<Transform>());
 			}
 		}
-		iInitAppear = Mathf.FloorToInt(iINIT_APPEAR + aBlocks.Count);
+		iInitAppear = iINIT_APPEAR + aBlocks.Count;
 	}
 	
 	/// <summary>

@@ -45,7 +45,7 @@ public class CPlayer : Photon.MonoBehaviour {
 		// check.
 		if(transform.position.y < -80) {
 			transform.position = new Vector3(1, 1, 1);
-			GameObject explosion = Instantiate(Resources.Load("Prefabs/teleportExplosion"), transform.position, new Quaternion()) as GameObject;
+			Instantiate(Resources.Load("Prefabs/teleportExplosion"), transform.position, new Quaternion());
 			game.addFall();
 		}
 	}
@@ -94,7 +94,7 @@ public class CPlayer : Photon.MonoBehaviour {
 		if(Physics.Raycast(ray, out hit, 100)) {
 			Vector3 v3Target = hit.point;
 			if(hit.collider.gameObject.tag != "Platform") {
-				GameObject explosion = Instantiate(Resources.Load("Prefabs/teleportExplosion"), hit.point, new Quaternion()) as GameObject;
+				Instantiate(Resources.Load("Prefabs/teleportExplosion"), hit.point, new Quaternion());
 			} else {
 				iTeleport = 0;
 				teleportTo(v3Target);
@@ -133,7 +133,7 @@ public class CPlayer : Photon.MonoBehaviour {
 				GetComponentInChildren<CameraMotionBlur>().enabled = false;
 				GetComponentInChildren<Twirl>().enabled = false;
 				v3TeleportTo.y += 1;
-				GameObject explosion = Instantiate(Resources.Load("Prefabs/teleportExplosion"), v3TeleportTo, new Quaternion()) as GameObject;
+				Instantiate(Resources.Load("Prefabs/teleportExplosion"), v3TeleportTo, new Quaternion());
 			}
 		} else {
 			// Narrows by 10 per frame, clamped at 60, so the equality test can end this phase.

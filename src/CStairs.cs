@@ -58,7 +58,7 @@ public class CStairs : MonoBehaviour {
 			newMe.localPosition = v3Pos;
 			aSteps.Add(newMe);
 		}
-		iInitAppear = iINIT_APPEAR + (int)aSteps.Count;
+		iInitAppear = iINIT_APPEAR + aSteps.Count;
 		// Right is the unrotated direction. Rotating the parent after placing the steps turns the
 		// whole run.
 		switch(_iDirection) {
