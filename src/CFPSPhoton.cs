@@ -34,7 +34,7 @@ public class CFPSPhoton : Photon.MonoBehaviour {
 	
 	public void Update() {
 		if (!isMe()) {
-			SyncedMovement();
+			syncedMovement();
 		}
 	}
 	
@@ -57,7 +57,7 @@ public class CFPSPhoton : Photon.MonoBehaviour {
 	}
 
 	
-	private void SyncedMovement() {
+	private void syncedMovement() {
 		syncTime += Time.deltaTime;
 		// Example: updates 0.1 s apart put it halfway after 0.05 s. Lerp clamps, so it holds at
 		// the target afterwards.

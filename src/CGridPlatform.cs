@@ -111,7 +111,7 @@ public class CGridPlatform {
     public Dictionary<int, CGridPlatform> getLinkedPlatforms(int _iOrigin = -1)
     {
         if (_iOrigin == -1) _iOrigin = iOrigin;
-        Dictionary<int, CGridPlatform> _dictLinkPlatforms = new Dictionary<int, CGridPlatform>();
+        Dictionary<int, CGridPlatform> dictLinkPlatforms = new Dictionary<int, CGridPlatform>();
 
         if (dictGridPlatform != null)
         {
@@ -120,37 +120,37 @@ public class CGridPlatform {
             {
                 if(lKeys[i] != _iOrigin)
                 {
-                    _dictLinkPlatforms.Add(lKeys[i], dictGridPlatform[lKeys[i]]);
+                    dictLinkPlatforms.Add(lKeys[i], dictGridPlatform[lKeys[i]]);
                 }
             }
         }
-        return _dictLinkPlatforms;
+        return dictLinkPlatforms;
     }
 
     public CGridPlatform getMcGuffinPos(int _iDistance, CGame _game, int _iDirOrigin = -2)
     {
         // The default -2 matches no key and is not replaced by iOrigin, so the first step may go
         // any way, including back to the parent.
-        Dictionary<int, CGridPlatform> _dictLinkPlatforms = getLinkedPlatforms(_iDirOrigin);
+        Dictionary<int, CGridPlatform> dictLinkPlatforms = getLinkedPlatforms(_iDirOrigin);
         // A dead end is grown before walking on. If growth adds nothing, the walk stops here.
-        if(_iDistance >0 && _dictLinkPlatforms.Count == 0) 
+        if(_iDistance >0 && dictLinkPlatforms.Count == 0) 
         {
             spread(_game, _iDistance);
-            _dictLinkPlatforms = getLinkedPlatforms(_iDirOrigin);
+            dictLinkPlatforms = getLinkedPlatforms(_iDirOrigin);
         }
         CGridPlatform ret = null;
-        if(_iDistance <= 0 || _dictLinkPlatforms.Count == 0)
+        if(_iDistance <= 0 || dictLinkPlatforms.Count == 0)
         {
             ret = this;
         }
-        else if(_dictLinkPlatforms.Count > 0)
+        else if(dictLinkPlatforms.Count > 0)
         {
-            List<int> lKeys = new List<int>(_dictLinkPlatforms.Keys);
-            int _iBackwardDir = lKeys[Random.Range(0, lKeys.Count)];
+            List<int> lKeys = new List<int>(dictLinkPlatforms.Keys);
+            int iDirection = lKeys[Random.Range(0, lKeys.Count)];
 
             // 3 - dir is the key the next platform holds for this one, so the walk never steps
             // straight back.
-            ret = dictGridPlatform[_iBackwardDir].getMcGuffinPos(_iDistance - 1, _game, 3 - _iBackwardDir);
+            ret = dictGridPlatform[iDirection].getMcGuffinPos(_iDistance - 1, _game, 3 - iDirection);
         }
         else
         {

@@ -171,19 +171,19 @@ public class CHudManager : Photon.MonoBehaviour {
             {
                 // Remaining time is measured from the start stamp. With a 300 s limit, a start at
                 // 10 and fixedTime 70 give 240.
-                float fT = fTimeMax - (Time.fixedTime - fStartGame);
-                hud.txtTimer.text = Mathf.Ceil(fT).ToString();
+                float fTimeLeft = fTimeMax - (Time.fixedTime - fStartGame);
+                hud.txtTimer.text = Mathf.Ceil(fTimeLeft).ToString();
 
                 // Sent only when the rounded-up second changes, so clients get about one update
                 // per second at most.
-                if (game.networkManager.getIsHost() && Mathf.Ceil(fTime) != Mathf.Ceil(fT) && photonView.isMine)
+                if (game.networkManager.getIsHost() && Mathf.Ceil(fTime) != Mathf.Ceil(fTimeLeft) && photonView.isMine)
                 {
-                    photonView.RPC("changeTime", PhotonTargets.Others, fT);
+                    photonView.RPC("changeTime", PhotonTargets.Others, fTimeLeft);
                 }
                 // Stored so the next frame can tell whether the shown second changed.
-                fTime = fT;
+                fTime = fTimeLeft;
 
-                if (fT <= 0)
+                if (fTimeLeft <= 0)
                 {
                     bGameActive = false;
                     game.endGame();

@@ -40,16 +40,16 @@ public class CLevel : Photon.MonoBehaviour
     }
     public void newPlatform(CGridPlatform _gridPlatform, int _iPlatform = -1)
     {
-        bool bFind = true;
+        bool bNew = true;
         for (int i = 0; i < platforms.Count;i++ )
         {
             if(platforms[i].iId == _gridPlatform.iPlatformId)
             {
-                bFind = false;
+                bNew = false;
                 break;
             }
         }
-        if (bFind)
+        if (bNew)
         {
             CPlatform platform = Instantiate(prefabPlatform);
             platform.game = game;
@@ -122,7 +122,7 @@ public class CLevel : Photon.MonoBehaviour
             mcGuffin.bTriggered = false;
         }
     }
-    //This free function will only be called on the Server
+    // Runs on the host only, reached from clients through the other newMcGuffin.
     [PunRPC]
     public void newMcGuffin(int _iDistance)
     {
@@ -190,19 +190,19 @@ public class CLevel : Photon.MonoBehaviour
     [PunRPC]
     public void spawnGridStairs(int _iId)
     {
-        int iIndice = -1;
+        int iIndex = -1;
         // No break, so if ids repeated the last match would win; newPlatform never adds a
         // duplicate id.
         for (int i = 0; i < platforms.Count; i++)
         {
             if (platforms[i].iId == _iId)
             {
-                iIndice = i;
+                iIndex = i;
             }
         }
-        if (iIndice >= 0)
+        if (iIndex >= 0)
         {
-            Dictionary<int, CGridPlatform> dictStairsToSpawn = platforms[iIndice].addGridStairs();
+            Dictionary<int, CGridPlatform> dictStairsToSpawn = platforms[iIndex].addGridStairs();
 
             if (game.networkManager.getIsActive() && game.networkManager.getIsHost())
             {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class CNetworkManager : Photon.PunBehaviour
 {
-    const string roomName = "StairJam";
+    const string sLOBBY_NAME = "StairJam";
     public bool bActive = false;
     public bool bPlaying = false;
     public bool bStartingGame;
@@ -115,7 +115,7 @@ public class CNetworkManager : Photon.PunBehaviour
                         case 9: { sRoomName = "Kind Tremere"; break; }
                        
                     }
-                } while(!PhotonNetwork.CreateRoom(sRoomName, new RoomOptions() { maxPlayers = 4 }, new TypedLobby(roomName, LobbyType.Default)));
+                } while(!PhotonNetwork.CreateRoom(sRoomName, new RoomOptions() { maxPlayers = 4 }, new TypedLobby(sLOBBY_NAME, LobbyType.Default)));
             }
             if (aRoomInfos != null)
             {
@@ -159,7 +159,7 @@ public class CNetworkManager : Photon.PunBehaviour
     {
 
         Debug.Log("DemoAnimator/Launcher: OnConnectedToMaster() was called by PUN");
-        PhotonNetwork.JoinLobby(new TypedLobby(roomName, LobbyType.Default));
+        PhotonNetwork.JoinLobby(new TypedLobby(sLOBBY_NAME, LobbyType.Default));
 
     }
     void OnJoinedRoom()

@@ -84,15 +84,15 @@ public class CPlatform : MonoBehaviour {
 		transform.position = gridPlatform.v3Position;
 		prefabDigCube.gameObject.SetActive(false);		
 		if(!game) game = FindObjectOfType<CGame>();
-		List<Transform> auxBlocks = new List<Transform>();
+		List<Transform> aShuffledBlocks = new List<Transform>();
 		int iCountBlocks = 0;
 		Vector3 v3Pos;
-		Transform aux;
+		Transform block;
 		// When takeBlock returns null, the break ends only this column; the next i tries again.
 		for(int i = 0; i < _iX; i++) {
 			for(int j = 0; j < _iY; j++) {
-				aux = game.takeBlock();
-				if(aux != null) {
+				block = game.takeBlock();
+				if(block != null) {
 					v3Pos = transform.position;		
 					// Centres the grid. With _iX 9, i 0 gives -4 and i 8 gives 4; with _iY 11, j
 					// maps to -5 through 5.
@@ -100,9 +100,9 @@ public class CPlatform : MonoBehaviour {
 					v3Pos.z += j - (_iY+1) / 2.0f + 1.0f;
 					// Starts each block 24 units up so the falling in Update can bring it down.
 					v3Pos.y -= -24;
-					aux.transform.position = v3Pos;
+					block.transform.position = v3Pos;
 					// A random insert position shuffles the order in which blocks fall.
-					auxBlocks.Insert(Random.Range(0, auxBlocks.Count + 1), aux);
+					aShuffledBlocks.Insert(Random.Range(0, aShuffledBlocks.Count + 1), block);
 				} else {
 					break;
 				}
@@ -115,8 +115,8 @@ public class CPlatform : MonoBehaviour {
 		aBlocks.Add(new List<Transform>());
 		// Groups of 3. A trailing empty group stays when the count divides by 3: 99 blocks give 34
 		// groups and iInitAppear 42. No blocks leave one empty group.
-		for(int i = 0; i < auxBlocks.Count; i++) {
-			aBlocks[iCountBlocks].Add(auxBlocks[i]);
+		for(int i = 0; i < aShuffledBlocks.Count; i++) {
+			aBlocks[iCountBlocks].Add(aShuffledBlocks[i]);
 			if(aBlocks[iCountBlocks].Count >= iINIT_NUMBER_APPEAR) {
 				iCountBlocks++;
 				aBlocks.Add(new List<Transform>());
@@ -134,9 +134,9 @@ public class CPlatform : MonoBehaviour {
 		List<int> addedKeys = new List<int>(addedDir.Keys);
 		float fStairPerc = prefabStairs.step.transform.localScale.z / 4.0f;
 		for(int i = 0; i < addedKeys.Count; i++) {
-			CStairs  newMe = Instantiate(prefabStairs);
-			newMe.transform.parent = transform.parent;
-			newMe.generate(addedDir[addedKeys[i]].iStairSize, addedKeys[i], addedDir[addedKeys[i]].bFromDown);
+			CStairs  newStairs = Instantiate(prefabStairs);
+			newStairs.transform.parent = transform.parent;
+			newStairs.generate(addedDir[addedKeys[i]].iStairSize, addedKeys[i], addedDir[addedKeys[i]].bFromDown);
 			Vector3 v3Pos = transform.position;
 			// Places stairs 3.75 units left or right, or 4.75 front or back, from the centre. Any
 			// other key leaves them at the centre.
@@ -154,8 +154,8 @@ public class CPlatform : MonoBehaviour {
 				v3Pos.z -= 4.75f;
 				break;
 			}
-			newMe.transform.position = v3Pos;
-			stairs.Add(newMe);
+			newStairs.transform.position = v3Pos;
+			stairs.Add(newStairs);
 			Debug.Log("addGridStairs Platform: " + iId + " / " + addedKeys[i] + " / " + addedDir[addedKeys[i]].iPlatformId);
 			game.level.generateNewPlatform(addedDir[addedKeys[i]]);
 		}	
@@ -167,13 +167,13 @@ public class CPlatform : MonoBehaviour {
 	/// Places one stair run like addGridStairs, without asking the level for a new platform. stairs
 	/// is created in Start, so this must run after Start.
 	/// </summary>
-	public void addStairs(int _iStairSize, int _iKeys, bool _bFromDown) {
-		Debug.Log("addStairs: " + _iKeys);
-		CStairs  newMe = Instantiate(prefabStairs);
-		newMe.transform.parent = transform.parent;
-		newMe.generate(_iStairSize, _iKeys, _bFromDown);
+	public void addStairs(int _iStairSize, int _iDirection, bool _bFromDown) {
+		Debug.Log("addStairs: " + _iDirection);
+		CStairs  newStairs = Instantiate(prefabStairs);
+		newStairs.transform.parent = transform.parent;
+		newStairs.generate(_iStairSize, _iDirection, _bFromDown);
 		Vector3 v3Pos = transform.position;
-		switch(_iKeys) {
+		switch(_iDirection) {
 		case iLEFT:
 			v3Pos.x -= 3.75f;
 			break;
@@ -188,8 +188,8 @@ public class CPlatform : MonoBehaviour {
 			break;
 		}
 		
-		newMe.transform.position = v3Pos;
-		stairs.Add(newMe);
+		newStairs.transform.position = v3Pos;
+		stairs.Add(newStairs);
 	}
 	
 	public void unWalk() {

@@ -43,20 +43,20 @@ public class CStairs : MonoBehaviour {
 		v3Pos.y = step.localScale.y;
 		step.localPosition = v3Pos;
 		for(int i = 2; i <= _iSize*iSTEPS_PER_SIZE; i++) {
-			Transform newMe = Instantiate(step);
-			newMe.parent = transform;
-			newMe.transform.Rotate(0, 90, 0);
+			Transform newStep = Instantiate(step);
+			newStep.parent = transform;
+			newStep.transform.Rotate(0, 90, 0);
 			v3Pos = step.localPosition;
-			v3Pos.z = i * newMe.localScale.z;
+			v3Pos.z = i * newStep.localScale.z;
 			if(_bUp) {
-				v3Pos.y = i * newMe.localScale.y;
+				v3Pos.y = i * newStep.localScale.y;
 			} else {
-				v3Pos.y = -i * newMe.localScale.y + 0.875f;
+				v3Pos.y = -i * newStep.localScale.y + 0.875f;
 			}
 			v3Pos.y -= -8;
 			
-			newMe.localPosition = v3Pos;
-			aSteps.Add(newMe);
+			newStep.localPosition = v3Pos;
+			aSteps.Add(newStep);
 		}
 		iInitAppear = iINIT_APPEAR + aSteps.Count;
 		// Right is the unrotated direction. Rotating the parent after placing the steps turns the
