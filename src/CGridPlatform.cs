@@ -43,14 +43,14 @@ public class CGridPlatform {
         dictGridPlatform.Add(_iDirection, _gridPlatform);
 
         v3Position = new Vector3(_gridPlatform.v3Position.x, _gridPlatform.v3Position.y, _gridPlatform.v3Position.z);
-        // The offset from the parent is 11 on z or 9 on x, plus 4 per stair step. Stair size 3 in
-        // direction 0 gives z + 23.
+        // The offset from the parent is the platform size, 11 on z or 9 on x, plus 4 per stair
+        // step. Stair size 3 in direction 0 gives z + 23.
         switch(_iDirection)
         {
-            case 3: v3Position.z -= 11f; v3Position.z -= _iStairSize * 4; break;
-            case 0: v3Position.z += 11f; v3Position.z += _iStairSize * 4; break;
-            case 1: v3Position.x += 9f; v3Position.x += _iStairSize * 4; break;
-            case 2: v3Position.x -= 9f; v3Position.x -= _iStairSize * 4; break;
+            case 3: v3Position.z -= CPlatform.iSizeY; v3Position.z -= _iStairSize * 4; break;
+            case 0: v3Position.z += CPlatform.iSizeY; v3Position.z += _iStairSize * 4; break;
+            case 1: v3Position.x += CPlatform.iSizeX; v3Position.x += _iStairSize * 4; break;
+            case 2: v3Position.x -= CPlatform.iSizeX; v3Position.x -= _iStairSize * 4; break;
         }
         // Height changes by 2 per step minus 0.5, so stair size 2 gives ±3.5.
         if(_bFromDown)

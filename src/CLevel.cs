@@ -55,7 +55,7 @@ public class CLevel : Photon.MonoBehaviour
             platform.game = game;
             platform.gridPlatform = _gridPlatform;
             platform.transform.parent = this.transform;
-            platform.generate(9, 11, false, 0);
+            platform.generate(CPlatform.iSizeX, CPlatform.iSizeY, false, 0);
 
             platform.iId = _gridPlatform.iPlatformId;
 

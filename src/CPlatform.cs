@@ -99,7 +99,7 @@ public class CPlatform : MonoBehaviour {
 					v3Pos.x += i - (_iX+1) / 2.0f + 1.0f;
 					v3Pos.z += j - (_iY+1) / 2.0f + 1.0f;
 					// Starts each block 24 units up so the falling in Update can bring it down.
-					v3Pos.y -= -24;
+					v3Pos.y -= iINIT_APPEAR * iINIT_APPEAR_SPEED_Y;
 					block.transform.position = v3Pos;
 					// A random insert position shuffles the order in which blocks fall.
 					aShuffledBlocks.Insert(Random.Range(0, aShuffledBlocks.Count + 1), block);

@@ -53,7 +53,7 @@ public class CStairs : MonoBehaviour {
 			} else {
 				v3Pos.y = -i * newStep.localScale.y + 0.875f;
 			}
-			v3Pos.y -= -8;
+			v3Pos.y -= iINIT_APPEAR * iINIT_APPEAR_SPEED_Y;
 			
 			newStep.localPosition = v3Pos;
 			aSteps.Add(newStep);
