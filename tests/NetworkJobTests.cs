@@ -5,7 +5,8 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// J12–J20: the relay and two start programs, a host and a guest, each driven by its commands.
+/// The network game: the relay and two start programs, a host and a guest, each driven by its
+/// commands.
 /// </summary>
 public class NetworkJobTests : System.IDisposable {
 
@@ -79,26 +80,26 @@ public class NetworkJobTests : System.IDisposable {
 	}
 
 	[Fact]
-	public void J12toJ20_hostAndGuestPlayARound() {
-		// J12: connect, lobby, room list polled every 2 s; "waiting" only while no room is listed.
+	public void hostAndGuestPlayARound() {
+		// Connect, lobby, room list polled every 2 s; "waiting" only while no room is listed.
 		foreach (CProgram program in new[] { host, guest }) {
 			Assert.Contains("panels: Multiplayer", program.run("button multiplayer"));
 			Assert.Contains("text: Waiting for rooms...", program.run("frames 130"));
 			Assert.Contains("[Start Server]", program.sScreen);
 		}
-		// J13: the host's room, and a start that waits for a second player.
+		// The host's room, and a start that waits for a second player.
 		host.run("gui Start Server");
 		for (int i = 0; i < 100 && !host.sScreen.Contains("[Start Game]"); i++) host.run("frames 1");
 		string sRoom = Regex.Match(host.sScreen, "Roomname: (.+) / 1").Groups[1].Value;
 		Assert.Contains(sRoom, new[] { "Mango", "Handkerchief", "Turnip", "Knickers", "Kebab", "Mr. Brown", "The Room", "Slumber", "Extraccion", "Kind Tremere" });
 		host.run("gui Start Game");
 		Assert.DoesNotContain("platforms:", host.run("frames 30"));
-		// J14: the guest joins from the list and its round starts.
+		// The guest joins from the list and its round starts.
 		Assert.Contains("[Join " + sRoom + "]", guest.run("frames 130"));
 		Assert.DoesNotContain("Waiting for rooms", guest.sScreen);
 		guest.run("gui Join");
 		Assert.Contains("panels:  |", guest.run("frames 10"));
-		// J15: the host's level reaches the guest; each has its own player, coloured by owner.
+		// The host's level reaches the guest; each has its own player, coloured by owner.
 		together("other player:");
 		together("mcguffin:", 50);
 		Assert.Equal(without(host.line("platforms:"), " building"), without(guest.line("platforms:"), " building"));
@@ -107,28 +108,28 @@ public class NetworkJobTests : System.IDisposable {
 		Assert.Matches("^other player: .* owner 2 yellow", host.line("other player:"));
 		Assert.Matches("^player: .* owner 2 yellow", guest.line("player:"));
 		Assert.Matches("^other player: .* owner 1 green", guest.line("other player:"));
-		// J16: the guest's walk grows stairs on the host, which reach the guest too.
+		// The guest's walk grows stairs on the host, which reach the guest too.
 		guest.run("move 0 1.5 0");
 		together("stairs:");
 		Assert.Equal(host.line("stairs:"), guest.line("stairs:"));
-		// J16: the guest's touch of the McGuffin: the host picks the new spot.
+		// The guest's touch of the McGuffin: the host picks the new spot.
 		string sMcGuffin = guest.line("mcguffin:");
 		guest.run("move " + Regex.Replace(sMcGuffin, @"mcguffin: \((.*), (.*), (.*)\)", "$1 $2 $3"));
 		Assert.Contains("mcguffins 1", guest.sScreen);
 		for (int i = 0; i < 20 && guest.line("mcguffin:") == sMcGuffin; i++) { host.run("frames 3"); guest.run("frames 3"); }
 		Assert.NotEqual(sMcGuffin, guest.line("mcguffin:"));
 		Assert.Equal(host.line("mcguffin:"), guest.line("mcguffin:"));
-		// J17: both HUDs list both owners' scores, falls counted too.
+		// Both HUDs list both owners' scores, falls counted too.
 		host.run("frames 3");
 		Assert.Contains("score Green: 0; Yellow: 1;", host.sScreen);
 		guest.run("move 0 -81 0");
 		host.run("frames 3");
 		Assert.Contains("score Green: 0; Yellow: -1;", host.sScreen);
 		Assert.Contains("score Green: 0; Yellow: -1;", guest.sScreen);
-		// J19: the guest's new position reaches the host's copy of its player.
+		// The guest's new position reaches the host's copy of its player.
 		guest.run("move 5 1.5 5");
 		together("other player: (5.00, 1.50, 5.00)");
-		// J18: the host's timer runs on the guest, and its end ends both rounds.
+		// The host's timer runs on the guest, and its end ends both rounds.
 		Assert.Equal(host.line("hud:").Split('|')[0], guest.line("hud:").Split('|')[0]);
 		Assert.Matches("hud: timer (300|2[0-9][0-9]) ", host.line("hud:"));
 		host.process.StandardInput.WriteLine("frames 18000");
@@ -141,7 +142,7 @@ public class NetworkJobTests : System.IDisposable {
 		Assert.DoesNotContain("\nplayer:", host.sScreen);
 		Assert.DoesNotContain("\nplayer:", guest.sScreen);
 		Assert.Contains("cursor: free", guest.sScreen);
-		// J20: leaving disconnects; losing the relay quits the program.
+		// Leaving disconnects; losing the relay quits the program.
 		Assert.DoesNotContain("gui:", host.run("button leave"));
 		Assert.False(host.process.HasExited);
 		Assert.Contains("Roomname: " + sRoom + " / 1", guest.run("frames 5"));

@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// J1–J11: the single-player game, driven through the start program's commands on its scene.
+/// The single-player game, driven through the start program's commands on its scene.
 /// </summary>
 public class SoloJobTests {
 
@@ -45,7 +45,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J01_launchShowsStartPanelsAndFillsThePool() {
+	public void launchShowsStartPanelsAndFillsThePool() {
 		console.run("frames 1");
 		CMenuManager menu = scene.menu;
 		Assert.True(menu.pnlStartGame.gameObject.activeSelf && menu.pnlBackground.gameObject.activeSelf);
@@ -55,7 +55,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J02_menuButtonsSwitchPanelsAndQuit() {
+	public void menuButtonsSwitchPanelsAndQuit() {
 		System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		silent.Start();
 		PhotonNetwork.sServerAddress = "localhost:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port;
@@ -86,7 +86,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J03_playStartsARoundWithHudAndPlayer() {
+	public void playStartsARoundWithHudAndPlayer() {
 		console.run("button play");
 		CMenuManager menu = scene.menu;
 		Assert.False(menu.pnlStartGame.gameObject.activeSelf || menu.pnlBackground.gameObject.activeSelf);
@@ -103,7 +103,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J04_rootPlatformFallsIntoPlaceInGroupsOfThree() {
+	public void rootPlatformFallsIntoPlaceInGroupsOfThree() {
 		console.run("button play");
 		CGridPlatform root = level.platforms[0].gridPlatform;
 		Assert.NotEmpty(root.getLinkedPlatforms());
@@ -122,7 +122,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J05_walkingOnAPlatformGrowsStairsAndPlatformsOnce() {
+	public void walkingOnAPlatformGrowsStairsAndPlatformsOnce() {
 		CPlatform root = walkOnRoot();
 		Dictionary<int, CGridPlatform> dictLinks = root.gridPlatform.getLinkedPlatforms();
 		Assert.Equal(dictLinks.Count, root.stairs.Count);
@@ -139,7 +139,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J06_touchingTheMcGuffinCountsAndMovesIt() {
+	public void touchingTheMcGuffinCountsAndMovesIt() {
 		walkOnRoot();
 		// A leaf platform walked on, at a corner away from the McGuffin.
 		CPlatform leaf = level.platforms[1];
@@ -155,7 +155,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J07_fallingBelowTheWorldPutsThePlayerBackAndCountsAFall() {
+	public void fallingBelowTheWorldPutsThePlayerBackAndCountsAFall() {
 		playAndBuild();
 		int iExplosions = explosions();
 		console.run("move 0 -81 0");
@@ -166,7 +166,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J08_teleportMovesToAimedPlatformElseOnlyExplodes() {
+	public void teleportMovesToAimedPlatformElseOnlyExplodes() {
 		CPlatform root = walkOnRoot();
 		console.run("frames 45");
 		Camera cam = player.GetComponent<CPlayer>().playerCamera;
@@ -200,7 +200,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J09_timerEndLooksDownOnTheMcGuffinAndShowsTheEndPanel() {
+	public void timerEndLooksDownOnTheMcGuffinAndShowsTheEndPanel() {
 		endRound();
 		Camera cam = level.endGameCamera;
 		Assert.Same(cam, Camera.current);
@@ -213,7 +213,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J10_playAgainClearsTheOldLevelAndStartsANewRound() {
+	public void playAgainClearsTheOldLevelAndStartsANewRound() {
 		endRound();
 		List<CPlatform> aOld = new List<CPlatform>(level.platforms);
 		CMcGuffin oldMcGuffin = level.mcGuffin;
@@ -231,7 +231,7 @@ public class SoloJobTests {
 	}
 
 	[Fact]
-	public void J11_explosionRemovesItselfAfterTwoSeconds() {
+	public void explosionRemovesItselfAfterTwoSeconds() {
 		playAndBuild();
 		console.run("move 0 -81 0");
 		CExplode explosion = Object.FindObjectsOfType<CExplode>().Last();
