@@ -42,7 +42,7 @@ public class CGridPlatform {
         // The parent is stored under the key that points back to it, which is also iOrigin.
         dictGridPlatform.Add(_iDirection, _gridPlatform);
 
-        v3Position = new Vector3(_gridPlatform.v3Position.x, _gridPlatform.v3Position.y, _gridPlatform.v3Position.z);
+        v3Position = _gridPlatform.v3Position;
         // The offset from the parent is the platform size, 11 on z or 9 on x, plus 4 per stair
         // step. Stair size 3 in direction 0 gives z + 23.
         switch(_iDirection)

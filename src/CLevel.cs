@@ -38,7 +38,7 @@ public class CLevel : Photon.MonoBehaviour
         CGridPlatform grid = new CGridPlatform(_sGridPlatform);
         newPlatform(grid);
     }
-    public void newPlatform(CGridPlatform _gridPlatform, int _iPlatform = -1)
+    public void newPlatform(CGridPlatform _gridPlatform)
     {
         bool bNew = true;
         for (int i = 0; i < platforms.Count;i++ )

@@ -83,7 +83,6 @@ public class CNetworkManager : Photon.PunBehaviour
         else if (PhotonNetwork.room == null)
         {
 
-            int i = 0;
             if (GUI.Button(new Rect(100, 100, 250, 100), "Start Server"))
             {
                 bIsHost = true;
@@ -119,7 +118,7 @@ public class CNetworkManager : Photon.PunBehaviour
             }
             if (aRoomInfos != null)
             {
-                for(i = 0; i < aRoomInfos.Length;i++)
+                for(int i = 0; i < aRoomInfos.Length;i++)
                 {
                     if (GUI.Button(new Rect(400, 100+110*i, 250, 50), "Join " + aRoomInfos[i].name))
                     {
