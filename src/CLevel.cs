@@ -265,14 +265,10 @@ public class CLevel : Photon.MonoBehaviour
         // Placed on the platform itself, in the "distance:x:y:z" form that spawnMcGuffin reads.
         Vector3 pos = _gridPlatform.v3Position;
         string sMcGuffin = "0:" + pos.x.ToString() + ":" + pos.y.ToString() + ":" + pos.z.ToString();
+        spawnMcGuffin(sMcGuffin);
         if(game.networkManager.getIsActive())
         {
-            spawnMcGuffin(sMcGuffin);
             photonView.RPC("spawnMcGuffin", PhotonTargets.AllBuffered, sMcGuffin);
-        }
-        else
-        {
-            spawnMcGuffin(sMcGuffin);
         }
         mcGuffin.gridPlatform = _gridPlatform;
     }
